@@ -340,7 +340,7 @@ public class CampaignManager : MonoBehaviour {
     public void ButtonOpenCampaignDir()
     {
         // Opens the current campaign folder in the system file browser.
-        System.Diagnostics.Process.Start(CampaignManager.campaignPath());
+        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(CampaignManager.campaignPath()) { UseShellExecute = true });
     }
 
 }

@@ -40,6 +40,11 @@ public class DownloadTester : MonoBehaviour {
         DL = new DownloadingFile();
 
         EEP_Game_Console._instance.registerCommand("testDownload", consoleExecute);
+
+        // The chunks carry the test file compressed, counted as DownloadingFile counts them.
+        fileDat = Zip.CompressBytes(File.ReadAllBytes(CampaignManager.campaignPath() + "/Maps/" + testFile));
+        chunkCount = fileDat.Length / 512 + 1;
+        DL.newTransfer(fileDat.Length);
 	}
 	
 	// Update is called once per frame
@@ -207,6 +212,7 @@ public class DownloadTester : MonoBehaviour {
                 save = false;
                 return;
             }
+            Directory.CreateDirectory(saveFolder);
             EEP_Game_Console._instance.consoleOutput.text += "\nDownload Complete. Saving " + filenameToSave;
             // The joined chunks are run through Zip.DecompressBytes before writing, so the chunks
             // carry compressed bytes.

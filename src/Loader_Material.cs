@@ -17,6 +17,8 @@ public class Loader_Material {
     {
         waitingList = new List<Renderer>();
         waitingList.Add(firstOneWaiting);
+        this.targetAsset = targetAsset;
+        LoadMat(CampaignManager.campaignPath() + "/Textures/" + targetAsset + ".matPaq");
     }
 
     public void addToWaitingList(Renderer newInList)
