@@ -106,10 +106,11 @@ public static class Host
         }
         else if (line.StartsWith("type "))
         {
-            string name = line.Substring(5, line.IndexOf('=') - 5);
+            int equals = line.IndexOf('=');
+            string name = line.Substring(5, equals - 5);
             InputField typedInto = GameObject.Find(name)?.GetComponent<InputField>();
             if (typedInto == null || typedInto.readOnly) Console.WriteLine("Can't type into " + name);
-            else typedInto.text = line.Substring(line.IndexOf('=') + 1);
+            else typedInto.text = line.Substring(equals + 1);
         }
         else if (line == "show")
         {

@@ -53,7 +53,7 @@ namespace UnityEngine
                 }
                 foreach (MonoBehaviour b in behaviours)
                 {
-                    if (b.gameObject.activeInHierarchy && objects.Contains(b.gameObject)) Call(b, "Update");
+                    if (b.gameObject.activeInHierarchy) Call(b, "Update");
                 }
                 foreach (Object o in destroyed.ToArray()) Remove(o);
                 destroyed.Clear();

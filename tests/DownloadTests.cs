@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
+using UnityEngine;
 using Xunit;
 
 public class DownloadTests
@@ -17,7 +18,8 @@ public class DownloadTests
     public void TestDownloadSendsTheMapAChunkASecondAndSavesItDecompressed()
     {
         byte[] map = RandomNumberGenerator.GetBytes(3000);
-        string data = Directory.GetParent(Game.StartCampaign(map)).Parent.FullName;
+        Game.StartCampaign(map);
+        string data = Application.persistentDataPath;
         Game.Say("testDownload wallTest.AOmap");
         Game.Frames(3, 1f);
         Assert.False(File.Exists(data + "/DL Test/wallTest.AOmap"));
@@ -35,7 +37,8 @@ public class DownloadTests
     public void TheLocalTransferMovesTheMapChunkByChunkAndSaveWritesIt()
     {
         byte[] map = RandomNumberGenerator.GetBytes(3000);
-        string data = Directory.GetParent(Game.StartCampaign(map)).Parent.FullName;
+        Game.StartCampaign(map);
+        string data = Application.persistentDataPath;
         DownloadTester tester = DownloadTester._TEST_Instance;
         tester.transfer = true;
         Game.Frames(3);
