@@ -89,9 +89,10 @@ public class AssetManager : MonoBehaviour {
 
     public void RefreshMaterialLoad()
     {
+        // The loading material is a shared asset, so it is kept.
         foreach( Material mat in materials.Values)
         {
-            Destroy(mat);
+            if (mat != loadingMat) Destroy(mat);
         }
         materials.Clear();
         materials.Add("default", new Material(LandonsAwesomeShader));
@@ -126,9 +127,10 @@ public class AssetManager : MonoBehaviour {
         // material packs must name textures with the extension.
         texture.name = absoluteImagePath.Substring(absoluteImagePath.LastIndexOf("/") + 1);
 
-        // Reloading the same file name replaces the older entry.
+        // Reloading the same file name destroys and replaces the older entry.
         if (textures.ContainsKey(texture.name))
         {
+            Destroy(textures[texture.name]);
             textures[texture.name] = texture;
 
         }

@@ -91,10 +91,11 @@ public class CampaignManager : MonoBehaviour {
         // previous campaign's assets reload.
         makeFileButtons();
 
-        MiniatureChooser._instance.makeFileButtons();
+        // Awake may run before theirs; Start loads again once every Awake has run.
+        MiniatureChooser._instance?.makeFileButtons();
 
-        AssetManager._instnace.RefreshTextureLoad();
-        AssetManager._instnace.RefreshMaterialLoad();
+        AssetManager._instnace?.RefreshTextureLoad();
+        AssetManager._instnace?.RefreshMaterialLoad();
     }
 
     public void ButtonToggleCMan()
@@ -303,12 +304,12 @@ public class CampaignManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Shows a campaign in the form and locks the fields grey. The folder must hold
-    /// campaignInfo.txt, or ReadAllText throws.
+    /// Shows a campaign in the form and locks the fields grey. A folder without campaignInfo.txt
+    /// leaves the form as it is.
     /// </summary>
     private void viewCampaignData(string name)
     {
-        if (!Directory.Exists(Application.persistentDataPath + "/Campaigns"))
+        if (!File.Exists(Application.persistentDataPath + "/Campaigns/" + name + "/campaignInfo.txt"))
         {
             return;
         }

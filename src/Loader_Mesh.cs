@@ -9,6 +9,7 @@ public class Loader_Mesh{
     private string fullPath;
 
     private int randWait;
+    private SynchronizationContext mainThread;
 
     public void Start(GameObject firstOneWaiting, string target) {
         targetAsset = target;
@@ -17,6 +18,7 @@ public class Loader_Mesh{
         waitingList.Add(firstOneWaiting);
         // Random.Range with ints excludes the max, so the delay is 3000 to 5999 ms.
         randWait = Random.Range(3000, 6000);
+        mainThread = SynchronizationContext.Current;
         LoadMesh(target);
     }
 
@@ -41,9 +43,10 @@ public class Loader_Mesh{
     void threadTest()
     {
         bool test = true;
-        // The delay runs on the background thread, so the main thread keeps running.
+        // The delay runs on the background thread, so the main thread keeps running. The model is
+        // then loaded on the main thread, the only one that may make engine objects.
         Thread.Sleep(randWait);
-        GameObject objMesh = Assets.SimpleObj.OBJLoader.LoadOBJFile(fullPath);
+        mainThread.Post(state => { GameObject objMesh = Assets.SimpleObj.OBJLoader.LoadOBJFile(fullPath); }, null);
         Debug.Log("Back thread slept, did the main thread sleep too?");
         test = false;
     }

@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
+using System.Threading;
 
 namespace UnityEngine
 {
@@ -19,6 +20,8 @@ namespace UnityEngine
         internal static readonly object sync = new object();
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> destroyed = new List<Object>();
+        // The main thread's context: work posted to it from other threads runs in the next frame.
+        static readonly FrameContext mainThread = new FrameContext();
 
         public static GameObject[] Objects { get { lock (sync) return objects.ToArray(); } }
 
@@ -33,10 +36,12 @@ namespace UnityEngine
 
         /// <summary>
         /// Awake for every new behaviour on an active object, all before any Start, Start once before
-        /// its first Update, Update for each active one, then the deferred Destroys.
+        /// its first Update, Update for each active one, the work posted to the main thread, then the
+        /// deferred Destroys.
         /// </summary>
         public static void Frame(float deltaTime)
         {
+            SynchronizationContext.SetSynchronizationContext(mainThread);
             lock (sync)
             {
                 Time.deltaTime = deltaTime;
@@ -55,6 +60,7 @@ namespace UnityEngine
                 {
                     if (b.gameObject.activeInHierarchy) Call(b, "Update");
                 }
+                while (mainThread.posted.TryDequeue(out Action posted)) Run(posted);
                 foreach (Object o in destroyed.ToArray()) Remove(o);
                 destroyed.Clear();
             }
@@ -72,6 +78,16 @@ namespace UnityEngine
             catch (Exception e)
             {
                 Console.WriteLine("Exception: " + (e is TargetInvocationException ? e.InnerException : e));
+            }
+        }
+
+        class FrameContext : SynchronizationContext
+        {
+            internal readonly System.Collections.Concurrent.ConcurrentQueue<Action> posted = new System.Collections.Concurrent.ConcurrentQueue<Action>();
+
+            public override void Post(SendOrPostCallback callback, object state)
+            {
+                posted.Enqueue(() => callback(state));
             }
         }
 

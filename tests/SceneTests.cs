@@ -55,13 +55,11 @@ public class SceneTests
         Game.Say("click cube.obj");
         Assert.Null(GameObject.Find("cube"));
 
-        GameObject cube = null;
-        for (int i = 0; i < 80 && cube == null; i++)
-        {
-            Thread.Sleep(100);
-            Game.Frames(1);
-            cube = GameObject.Find("cube");
-        }
+        // After the 3-6 s delay the model waits for the main thread, where engine objects are made.
+        Thread.Sleep(6500);
+        Assert.Null(GameObject.Find("cube"));
+        Game.Frames(1);
+        GameObject cube = GameObject.Find("cube");
         Mesh mesh = cube.GetComponent<MeshFilter>().mesh;
         Assert.Equal(new Vector3(1, 1, 0), mesh.vertices[2]);
         Assert.Equal(new[] { 0, 1, 2, 0, 2, 3 }, mesh.triangles);
