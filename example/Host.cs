@@ -51,7 +51,7 @@ public static class Host
         Engine.Clear();
         // Statics start empty, as in a program just started.
         CampaignManager._instance = null;
-        AssetManager._instnace = null;
+        AssetManager._instance = null;
 
         // AssetManager, MiniatureChooser and the console come before CampaignManager, whose Awake
         // already loads the last campaign.

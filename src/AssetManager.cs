@@ -9,7 +9,7 @@ using Assets.SimpleObj;
 /// "default" entries.
 /// </summary>
 public class AssetManager : MonoBehaviour {
-    public static AssetManager _instnace;
+    public static AssetManager _instance;
 
     //So the 'asset manager' is basically just an asset streamer.
     //I make some calls to tell it what to ask for and some spinners and spaceholders change
@@ -47,9 +47,9 @@ public class AssetManager : MonoBehaviour {
 
     void Awake()
     {
-        // Only the first instance becomes _instnace, but every instance builds its own pools.
-        if (_instnace == null)
-            _instnace = this;
+        // Only the first instance becomes _instance, but every instance builds its own pools.
+        if (_instance == null)
+            _instance = this;
         //this is going to need to know how many materials to pass back, at the very minimum we can appraoch this one by one
         //I think the right thing to do is to not check for the existance of the files here, but trust the data being sent
         //over so make sure that is always correct.

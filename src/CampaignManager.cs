@@ -94,8 +94,8 @@ public class CampaignManager : MonoBehaviour {
         // Awake may run before theirs; Start loads again once every Awake has run.
         MiniatureChooser._instance?.makeFileButtons();
 
-        AssetManager._instnace?.RefreshTextureLoad();
-        AssetManager._instnace?.RefreshMaterialLoad();
+        AssetManager._instance?.RefreshTextureLoad();
+        AssetManager._instance?.RefreshMaterialLoad();
     }
 
     public void ButtonToggleCMan()

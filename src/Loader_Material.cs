@@ -32,14 +32,14 @@ public class Loader_Material {
         //Parse .matpak
         Debug.Log(absoluteMatPath);
         AssetManager.MaterialPack newPack = JsonUtility.FromJson<AssetManager.MaterialPack>(File.ReadAllText(absoluteMatPath));
-        Material newMat = new Material(AssetManager._instnace.LandonsAwesomeShader);
+        Material newMat = new Material(AssetManager._instance.LandonsAwesomeShader);
         newMat.name = newPack.name;
         Debug.Log(newMat.name);
 
         //Make material
-        if (newPack.tMask != string.Empty) newMat.SetTexture("_Diff", AssetManager._instnace.getLoadedTexture(newPack.tMask));
-        if (newPack.abnormalMap != string.Empty) newMat.SetTexture("_Norm", AssetManager._instnace.getLoadedTexture(newPack.abnormalMap));
-        if (newPack.baseTex != string.Empty) newMat.SetTexture("_Decal", AssetManager._instnace.getLoadedTexture(newPack.baseTex));
+        if (newPack.tMask != string.Empty) newMat.SetTexture("_Diff", AssetManager._instance.getLoadedTexture(newPack.tMask));
+        if (newPack.abnormalMap != string.Empty) newMat.SetTexture("_Norm", AssetManager._instance.getLoadedTexture(newPack.abnormalMap));
+        if (newPack.baseTex != string.Empty) newMat.SetTexture("_Decal", AssetManager._instance.getLoadedTexture(newPack.baseTex));
 
         newMat.SetColor("_Color1", newPack.tint1);
         newMat.SetColor("_Color2", newPack.tint2);
@@ -47,7 +47,7 @@ public class Loader_Material {
         newMat.SetColor("_Color4", newPack.tint4);
         //Send completed material back to AM
 
-        AssetManager._instnace.HereIsAMaterial(newMat, newMat.name);
+        AssetManager._instance.HereIsAMaterial(newMat, newMat.name);
     }
 
     void FinishLoading()

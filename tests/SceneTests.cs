@@ -15,7 +15,7 @@ public class SceneTests
         File.WriteAllText(root + "/Textures/notes.txt", "not a texture");
         CampaignManager._instance.LoadCampaign("tomb");
 
-        AssetManager assets = AssetManager._instnace;
+        AssetManager assets = AssetManager._instance;
         Assert.Equal(new byte[] { 1, 2 }, ((Texture2D)assets.getLoadedTexture("wall.png")).data);
         Assert.Equal("floor.jpg", assets.getLoadedTexture("floor.jpg").name);
         Assert.Same(assets.getLoadedTexture("default"), assets.getLoadedTexture("notes.txt"));
@@ -30,7 +30,7 @@ public class SceneTests
         File.WriteAllText(root + "/Textures/stone.matPaq", "{\"name\":\"stone\",\"baseTex\":\"wall.png\",\"tint1\":{\"r\":1,\"g\":0,\"b\":0,\"a\":1},\"tint4\":{\"r\":0,\"g\":0,\"b\":1,\"a\":1}}");
         CampaignManager._instance.LoadCampaign("tomb");
 
-        Material stone = AssetManager._instnace.getLoadedMaterial("stone", null);
+        Material stone = AssetManager._instance.getLoadedMaterial("stone", null);
         Assert.Equal("wall.png", stone.GetTexture("_Decal").name);
         Assert.Null(stone.GetTexture("_Diff"));
         Assert.Equal((new Color(1, 0, 0), new Color(0, 0, 1)), (stone.GetColor("_Color1"), stone.GetColor("_Color4")));
@@ -43,7 +43,7 @@ public class SceneTests
         File.WriteAllText(root + "/Textures/moss.matPaq", "{\"name\":\"moss\",\"tint2\":{\"r\":0,\"g\":1,\"b\":0,\"a\":1}}");
         new Loader_Material().Start(null, "moss");
         File.Delete(root + "/Textures/moss.matPaq");
-        Assert.Equal(new Color(0, 1, 0), AssetManager._instnace.getLoadedMaterial("moss", null).GetColor("_Color2"));
+        Assert.Equal(new Color(0, 1, 0), AssetManager._instance.getLoadedMaterial("moss", null).GetColor("_Color2"));
     }
 
     [Fact]
