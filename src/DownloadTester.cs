@@ -36,7 +36,7 @@ public class DownloadTester : MonoBehaviour {
     void Start () {
         // Runs before DL is created and needs CampaignManager to already have a campaign, because
         // it writes fileList.txt into that folder.
-        PrintWholeFileGlarby();
+        PrintWholeFileList();
         DL = new DownloadingFile();
 
         EEP_Game_Console._instance.registerCommand("testDownload", consoleExecute);
@@ -224,9 +224,9 @@ public class DownloadTester : MonoBehaviour {
     }
 
 
-    void PrintWholeFileGlarby()
+    void PrintWholeFileList()
     {
-        File.WriteAllText(CampaignManager.campaignPath() + "/fileList.txt", PrintFileGlarby(CampaignManager.campaignPath()));
+        File.WriteAllText(CampaignManager.campaignPath() + "/fileList.txt", PrintFileList(CampaignManager.campaignPath()));
     }
 
     /// <summary>
@@ -234,28 +234,28 @@ public class DownloadTester : MonoBehaviour {
     /// folder's files come first, then each subfolder's name followed by its contents, one entry
     /// per line.
     /// </summary>
-    string PrintFileGlarby(string path)
+    string PrintFileList(string path)
     {
         string toReturn = string.Empty;
-        int campataignRootLength = CampaignManager.campaignPath().Length;
+        int campaignRootLength = CampaignManager.campaignPath().Length;
 
         //For all the files in that directory
         foreach (string filename in Directory.GetFiles(path))
         {
-            toReturn += filename.Substring(campataignRootLength) + "\n";
+            toReturn += filename.Substring(campaignRootLength) + "\n";
         }
 
         foreach (string subDir in Directory.GetDirectories(path))
         {
-            toReturn += subDir.Substring(campataignRootLength) + "\n";
-            toReturn += PrintFileGlarby(subDir);
+            toReturn += subDir.Substring(campaignRootLength) + "\n";
+            toReturn += PrintFileList(subDir);
         }
         return toReturn;
     }
 
     public string FileList()
     {
-        return PrintFileGlarby(CampaignManager.campaignPath());
+        return PrintFileList(CampaignManager.campaignPath());
     }
 
     /// <summary>
