@@ -83,7 +83,7 @@ public class DownloadTester : MonoBehaviour {
         string toReturn = "no command found";
         // The arguments are only checked for being non-empty and are never read. Any non-empty
         // list makes the request, and the reply text is fixed.
-        GameObject.Find("Local Player").GetComponent<Test_SetupLocalPlayer>().CallCmdRequestBigTitanite();
+        GameObject.Find("Local Player").GetComponent<Test_SetupLocalPlayer>().CallCmdRequestTestFile();
         return toReturn;
     }
 

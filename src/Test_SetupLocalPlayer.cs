@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class Test_SetupLocalPlayer : MonoBehaviour {
 
-    public void CallCmdRequestBigTitanite() {
+    public void CallCmdRequestTestFile() {
         DownloadTester._TEST_Instance.netSend = true;
     }
 
