@@ -13,7 +13,7 @@ public class Loader_Mesh{
 
     public void Start(GameObject firstOneWaiting, string target) {
         targetAsset = target;
-        fullPath = CampaignManager.campaignPath() + "/Models" + "/"+ targetAsset;
+        fullPath = CampaignManager.campaignPath() + "/Models/"+ targetAsset;
         waitingList = new List<GameObject>();
         waitingList.Add(firstOneWaiting);
         // Random.Range with ints excludes the max, so the delay is 3000 to 5999 ms.
@@ -32,23 +32,20 @@ public class Loader_Mesh{
         Debug.Log("Looking for the mesh from file");
         // If the model file is missing, nothing is loaded and the waiting objects are left as they
         // are.
-        if (File.Exists(CampaignManager.campaignPath() + "/Models" + "/" + target))
+        if (File.Exists(CampaignManager.campaignPath() + "/Models/" + target))
         {
             Debug.Log("File was there, loading...");
-            Thread threaded = new Thread(threadTest);
-            threaded.Start();
+            new Thread(loadAfterDelay).Start();
         }
     }
     
-    void threadTest()
+    void loadAfterDelay()
     {
-        bool test = true;
         // The delay runs on the background thread, so the main thread keeps running. The model is
         // then loaded on the main thread, the only one that may make engine objects.
         Thread.Sleep(randWait);
-        mainThread.Post(state => { GameObject objMesh = Assets.SimpleObj.OBJLoader.LoadOBJFile(fullPath); }, null);
+        mainThread.Post(state => Assets.SimpleObj.OBJLoader.LoadOBJFile(fullPath), null);
         Debug.Log("Back thread slept, did the main thread sleep too?");
-        test = false;
     }
 
     void FinishLoading()
