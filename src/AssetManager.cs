@@ -104,7 +104,7 @@ public class AssetManager : MonoBehaviour {
     {
         if (!Directory.Exists(CampaignManager.campaignPath() + "/Textures")) return;
         //For all the files in that directory
-        foreach (string fileInPath in Directory.GetFiles(CampaignManager.campaignPath() + "/Textures" + "/"))
+        foreach (string fileInPath in Directory.GetFiles(CampaignManager.campaignPath() + "/Textures/"))
         {
             //If they have a acceptable image file extension, send them off
             string[] filenameToSplit = fileInPath.Split(".".ToCharArray());

@@ -144,9 +144,6 @@ public class CampaignManager : MonoBehaviour {
         {
             newCampaign(campaignRootDir.text);
         }
-        else
-        {
-        }
 
     }
 
@@ -276,13 +273,9 @@ public class CampaignManager : MonoBehaviour {
                 newButton.name = dir.Substring(dir.LastIndexOf("/")+1);
                 newButton.GetComponentInChildren<Text>().text = dir.Substring(dir.LastIndexOf("/")+1);
                 newButton.GetComponent<Button>().onClick.AddListener(() => {
-                    string toReturn = dir.Substring(dir.LastIndexOf("/")+1);
-                    ButtonBoop(toReturn);
+                    ButtonBoop(dir.Substring(dir.LastIndexOf("/")+1));
                 });
                 newButton.SetActive(true);
-            }
-            else
-            {
             }
         }
     }

@@ -80,11 +80,10 @@ public class DownloadTester : MonoBehaviour {
             return "Test Transfer requires a filename";
         }
 
-        string toReturn = "no command found";
         // The arguments are only checked for being non-empty and are never read. Any non-empty
         // list makes the request, and the reply text is fixed.
         GameObject.Find("Local Player").GetComponent<Test_SetupLocalPlayer>().CallCmdRequestTestFile();
-        return toReturn;
+        return "no command found";
     }
 
     public void StartFileSend(string filename, int fullsize) {

@@ -18,11 +18,11 @@ public class DownloadingFile  {
 
     public void newTransfer(int arraySize)
     {
-        int conversion = 512;
+        int chunkSize = 512;
 
         // One chunk is always added, so a 1000-byte file gives 2 chunks, while a 1024-byte file
         // gives 3, the last holding no bytes.
-        chunkCount = (arraySize / conversion) + 1;
+        chunkCount = (arraySize / chunkSize) + 1;
         bits = new byte[arraySize];
         chunkKeeper = new bool[chunkCount];
         qProgressCount = 0;
@@ -31,27 +31,24 @@ public class DownloadingFile  {
     public float progress()
     {
 
-        float progress = (float)qProgressCount / (float)chunkCount;
-
-        return progress;
+        return (float)qProgressCount / chunkCount;
     }
     public void loadChunk(int chunkIndex,byte[] data)
     {
 
-        int conversion = 512;
+        int chunkSize = 512;
         // Bad input, or a call before newTransfer, is ignored.
         if (bits == null || chunkKeeper == null || data == null || chunkIndex < 0 || chunkIndex >= chunkCount)
         {
             return;
         }
-        int startPoint = chunkIndex * conversion;
-        int endPoint = startPoint + conversion;
+        int startPoint = chunkIndex * chunkSize;
 
         
 
         if(chunkIndex == chunkCount -1)
         {
-            for (int i = 0; i < conversion; i++)
+            for (int i = 0; i < chunkSize; i++)
             {
                 // Stops at the file end or the end of short data.
                 if((startPoint + i) >= bits.Length || i >= data.Length)
@@ -63,7 +60,7 @@ public class DownloadingFile  {
         }
         else
         {
-            for (int i = 0; i < conversion; i++)
+            for (int i = 0; i < chunkSize; i++)
             {
                 if ((startPoint + i) >= bits.Length || i >= data.Length)
                 {
@@ -87,7 +84,6 @@ public class DownloadingFile  {
     }
     public int neededChunk()
     {
-        int randNum = -1;
         List<int> needKeeper = new List<int>();
 
        Debug.Log("Chunk keeper length," + chunkKeeper.Length);
